@@ -53,7 +53,7 @@ namespace GeneratoreAutomanticoDataOra {
 
 			//Invio la data e l'ora
 			MakeFrame(TimeToSend, ref tmpBuff, 0xA5);
-			char[] c = System.Environment.NewLine.ToCharArray();
+			char[] c = "\r\n".ToCharArray();
 			tmpBuff[20] = (byte)c[0];
 			tmpBuff[21] = (byte)c[1];
 		
@@ -78,7 +78,7 @@ namespace GeneratoreAutomanticoDataOra {
 		private void MakeFrame(byte[] dataTx, ref byte[] stream, byte cmd) {
 
 			byte i;
-			byte bcc = 0 ;
+			byte bcc = cmd;
 			byte[] tmp =  new byte[2];
 
 			byte ptrtx = 0;
@@ -93,7 +93,7 @@ namespace GeneratoreAutomanticoDataOra {
 			stream[ptrtx++] = tmp[1];
 
 			for (i=0;i<dataTx.Length;++i) 	{
-				// The checksum XORs only the data bytes; the command byte is not part of it.
+				// The checksum XORs the command byte and the data bytes.
 				bcc ^= dataTx[i];
 				set_value(dataTx[i], ref tmp);
 				stream[ptrtx++] = tmp[0];
