@@ -53,9 +53,8 @@ namespace GeneratoreAutomanticoDataOra {
 
 			//Invio la data e l'ora
 			MakeFrame(TimeToSend, ref tmpBuff, 0xA5);
-			char[] c = "\r\n".ToCharArray();
-			tmpBuff[20] = (byte)c[0];
-			tmpBuff[21] = (byte)c[1];
+			tmpBuff[20] = 0x0D;
+			tmpBuff[21] = 0x0A;
 		
 			//Invio la configurazione del FTP (Manda anche la config RTC)
 			for (int i = 22; i < (FTP.Length + 22); i++)
